@@ -1,0 +1,10 @@
+namespace Render
+{
+    public class VertexBatch
+    {
+		public int VaoId;
+		public int VboId;
+	    public int TexId;
+	    public int Size;
+    }
+}
