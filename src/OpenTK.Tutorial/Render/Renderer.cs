@@ -137,7 +137,7 @@ namespace Render
 			}
 			else
 			{
-				GL.BufferData(BufferTarget.ArrayBuffer, (IntPtr)0, IntPtr.Zero, bufferUsage);
+				GL.BufferData(BufferTarget.ArrayBuffer, IntPtr.Zero, IntPtr.Zero, bufferUsage);
 
 				GL.DisableVertexAttribArray(0);
 				GL.DisableVertexAttribArray(1);
